@@ -1,0 +1,81 @@
+using System.Web;
+using Mddso.Common.Data.Context;
+using Mddso.Common.Data.Entities;
+using Mddso.Common.Events.MdssRemediations;
+using Mddso.Common.Events.ReEncryption;
+using Microsoft.EntityFrameworkCore;
+using MimeKit;
+using Mddso.Common.Data.Repositories;
+using Mddso.Common.Models;
+using Jalridex.Mddso.Logging;
+using Jalridex.Mddso.MdcsCommon;
+using Jalridex.Mddso.MdcsCommon.RemediationUtils;
+using Jalridex.Mddso.Messaging.EventHandling.Factories;
+using Jalridex.Mddso.Messaging.Rpc.Settings;
+using Jalridex.Mddso.Notifications.Factories;
+using Jalridex.Mddso.Notifications.Helpers;
+using Mddso.Common.Events.Statistics;
+using Jalridex.Mddso.Notifications.Factories.Interfaces;
+using Mddso.Common.Protocols.Clients;
+using jalridex.mdcs.common;
+using jalridex.mdss.core.infrastructure;
+using jalridex.mdss.database.common;
+using jalridex.mdss.eventbus.common;
+using Jalridex.Mddso.MdcsCommon.Encryption.Abstractions;
+using Jalridex.Mddso.Notifications.Configs;
+using Jalridex.Mddso.Notifications.Extensions;
+using Jalridex.Mddso.Notifications.Formatters;
+using Jalridex.Mddso.Notifications.Handlers.Interfaces;
+using Jalridex.Mddso.Notifications.Models;
+using Jalridex.Mddso.Notifications.Smtp;
+using _In = Mddso.Common.Data.Entities._In;
+using _Out = Mddso.Common.Data.Entities._Out;
+using EventConstants = Jalridex.Mddso.Notifications.EventBus.Constants;
+using MimeHeaders = Jalridex.Mddso.Notifications.EventBus.Constants.MimeHeaders;
+using Jalridex.Mddso.Security.Encryption;
+using ILogHandlerFactory = Jalridex.Mddso.Messaging.EventHandling.Factories.ILogHandlerFactory;
+
+namespace Jalridex.Mddso.Notifications.Handlers.Interfaces;
+
+/// <summary>
+/// Entry points for remediation traffic. Subscription and re-encryption are fire-and-forget, while
+/// pre-process and post-process answer an RPC caller.
+/// </summary>
+internal interface IMdssRemediationEventsHandler
+{
+    /// <summary>
+    /// Returns void, so subscribing is not awaited. The token is handed over at subscribe time.
+    /// </summary>
+    void SubscribeToMdssRemediationEvents(CancellationToken cancellationToken);
+
+    /// <summary>
+    /// Re-encrypts stored SMTP settings in response to the event.
+    /// </summary>
+    Task HandleReEncryptSmtp(ReEncryptSmtpEvent reEncryptEvent,
+        CancellationToken cancellationToken);
+
+    /// <summary>
+    /// Same pattern as the SMTP re-encryption, for SSO settings.
+    /// </summary>
+    Task HandleReEncryptSso(ReEncryptSsoEvent reEncryptEvent,
+        CancellationToken cancellationToken);
+
+    /// <summary>
+    /// RPC handler; the caller waits for the returned response before the action starts.
+    /// </summary>
+    Task<RemediationActionPreProcessRpcResponse> HandleRemediationActionPreProcess(
+        RemediationActionPreProcessRpcEvent preProcessRpcEvent,
+        CancellationToken cancellationToken);
+
+    /// <summary>
+    /// Unlike pre-process and post-process, the start event returns no response.
+    /// </summary>
+    Task HandleRemediationActionStart(RemediationActionStartEvent remediationActionStartEvent,
+        CancellationToken cancellationToken);
+
+    /// <summary>
+    /// RPC handler; it returns a response to the caller after the action.
+    /// </summary>
+    Task<RemediationActionPostProcessRpcResponse> HandleRemediationActionPostProcess(
+        RemediationActionPostProcessRpcEvent postProcessRpcEvent, CancellationToken cancellationToken);
+}
