@@ -3,7 +3,6 @@ using Mddso.Common.Data.Entities;
 using Mddso.Common.Data.Entities.ExtendedEntities;
 using Mddso.Common.Events.Teams;
 using Microsoft.Extensions.Options;
-using Jalridex.Mddso.Notifications.Configs;
 using Jalridex.Mddso.Notifications.Handlers;
 using Jalridex.Mddso.Notifications.Templates;
 

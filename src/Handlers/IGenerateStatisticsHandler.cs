@@ -5,7 +5,6 @@ using Mddso.Common.Data.Entities;
 using Mddso.Common.Data.Entities.ExtendedEntities;
 using Mddso.Common.Data.Projections;
 using Microsoft.EntityFrameworkCore;
-using Jalridex.Mddso.Logging;
 using Jalridex.Mddso.MdcsCommon;
 using Jalridex.Mddso.MdcsCommon.RemediationUtils;
 using Jalridex.Mddso.Notifications.Models;

@@ -1,5 +1,4 @@
 using Mddso.Common.Data.Entities;
-using jalridex.mdcs.common;
 using Jalridex.Mddso.Notifications.Smtp;
 
 namespace Jalridex.Mddso.Notifications.Helpers;

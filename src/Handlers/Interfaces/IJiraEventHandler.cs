@@ -4,20 +4,16 @@ using Mddso.Common.Data.Entities;
 using Mddso.Common.Data.Entities.ExtendedEntities;
 using Mddso.Common.Data.Projections;
 using Microsoft.EntityFrameworkCore;
-using Jalridex.Mddso.Common.Extentions;
 using Jalridex.Mddso.Common.Jira;
-using Jalridex.Mddso.Logging;
 using Jalridex.Mddso.MdcsCommon;
 using Jalridex.Mddso.MdcsCommon.RemediationUtils;
 using Jalridex.Mddso.Notifications.Factories;
-using Jalridex.Mddso.Notifications.Formatters;
 using Jalridex.Mddso.Notifications.Helpers;
 using Jalridex.Mddso.Notifications.Models;
 using Jalridex.Mddso.Notifications.Services.Interfaces;
 using Mddso.Common.Models;
 using Jalridex.Mddso.Notifications.Handlers.Interfaces;
 using File = System.IO.File;
-using MD = Mddso.Common.Constants;
 
 namespace Jalridex.Mddso.Notifications.Handlers.Interfaces;
 

@@ -3,14 +3,11 @@ using Mddso.Common.Data.Entities;
 using Mddso.Common.Events;
 using Microsoft.EntityFrameworkCore;
 using jalridex.mdss.eventbus.common;
-using Jalridex.Mddso.Common.Extentions;
-using Jalridex.Mddso.Logging;
 using Jalridex.Mddso.MdcsCommon;
 using Jalridex.Mddso.MdcsCommon.RemediationUtils;
 using Jalridex.Mddso.Notifications.EventBus.Claims;
 using Jalridex.Mddso.Notifications.EventBus.Constants;
 using Jalridex.Mddso.Notifications.EventBus.Models;
-using MD = Mddso.Common.Constants;
 
 namespace Jalridex.Mddso.Notifications.Handlers.Interfaces;
 

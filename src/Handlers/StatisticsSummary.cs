@@ -1,0 +1,3 @@
+namespace Jalridex.Mddso.Notifications.Handlers;
+
+public record StatisticsSummary(int TotalFiles, int InfectedFiles);

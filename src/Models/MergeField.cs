@@ -1,0 +1,3 @@
+namespace Jalridex.Mddso.Notifications.Models;
+
+public record MergeField(string Name, string Value);

@@ -1,0 +1,3 @@
+namespace Jalridex.Mddso.Notifications.Services;
+
+public record SendNotificationResult(bool Sent);

@@ -1,0 +1,5 @@
+using MimeKit;
+
+namespace Jalridex.Mddso.Notifications.Smtp;
+
+public record EmailMessage(string To, string Subject, MimeEntity Body);
