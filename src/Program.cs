@@ -1,6 +1,12 @@
 using Jalridex.Mddso.Notifications.EventBus;
+using Jalridex.Mddso.Notifications.Factories;
+using Jalridex.Mddso.Notifications.Factories.Interfaces;
+using Jalridex.Mddso.Notifications.Handlers;
+using Jalridex.Mddso.Notifications.Handlers.Interfaces;
+using Jalridex.Mddso.Notifications.Helpers;
 using Jalridex.Mddso.Notifications.Services;
 using Jalridex.Mddso.Notifications.Services.Interfaces;
+using Jalridex.Mddso.Notifications.Smtp;
 using jalridex.mdss.database.common;
 using Mddso.Common.Data.Context;
 using Microsoft.EntityFrameworkCore;
@@ -26,6 +32,14 @@ internal static class Program
         services.AddSingleton<IManagedAesFactory>(new ManagedAesFactory(configuration["EncryptionKey"]));
         services.AddSingleton<HttpClient>();
         services.AddSingleton<INotificationService, NotificationService>();
+        services.AddScoped<INotificationEventsHandler, NotificationEventsHandler>();
+        services.AddScoped<IEventHandlerFactory, EventHandlerFactory>();
+        services.AddScoped<IEmailDetailsFactory, EmailDetailsFactory>();
+        services.AddScoped<IEmailBuilderFactory, EmailBuilderFactory>();
+        services.AddScoped<IEmailTemplateBuilder, EmailTemplateBuilder>();
+        services.AddScoped<IMailDeliveryFactory, MailDeliveryFactory>();
+        services.AddScoped<ISmtpTestFactory, SmtpTestFactory>();
+        services.AddScoped<ISmtpConfigTester, SmtpConfigTester>();
 
         var host = builder.Build();
         using (var scope = host.Services.CreateScope())

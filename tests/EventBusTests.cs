@@ -18,7 +18,7 @@ public class EventBusTests
     public async Task PublishedRpcReachesItsSubscriberAndGetsItsCorrelatedReply()
     {
         await using var connection = await new ConnectionFactory().CreateConnectionAsync();
-        var eventBus = new EventBusService(connection, NullLogger<EventBusService>.Instance);
+        IEventBusService eventBus = new EventBusService(connection, NullLogger<EventBusService>.Instance);
         await eventBus.SubscribeToTestTeamsConnectionEvent((message, _) =>
             Task.FromResult(new TestTeamsConnectionRpcResponse { Success = true, Message = message.TeamsConnection.Name }));
 

@@ -32,84 +32,84 @@ public class EventBusService(IConnection connection, ILogger<EventBusService> lo
         return Events.GetDirectEventBusOptions($"{routingKey}_queue", exchange, routingKey);
     }
 
-    public Task<TResponse> PublishRpc<TMessage, TResponse>(TMessage message, CancellationToken cancellationToken = default)
+    public Task<TResponse> PublishRpc<TMessage, TResponse>(TMessage message, CancellationToken cancellationToken)
         where TMessage : EventBusInternalMessage
         where TResponse : RpcResponse, new()
         => Rpc<TResponse>(Events.GetOptions(typeof(TMessage).Name), message, cancellationToken);
 
-    public Task SubscribeToReportGeneratedEvent(Func<ReportGeneratedEvent, CancellationToken, Task> callBackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeToReportGeneratedEvent(Func<ReportGeneratedEvent, CancellationToken, Task> callBackFunction, CancellationToken cancellationToken)
         => Subscribe(Events.GetOptions(Events.ReportGeneratedEvent), callBackFunction, cancellationToken);
 
-    public Task SubscribeToScanReadyForExternalProcessingEvent(Func<ScanReadyForExternalProcessingEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeToScanReadyForExternalProcessingEvent(Func<ScanReadyForExternalProcessingEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken)
         => Subscribe(Events.GetOptions(Events.ScanReadyForExternalProcessingEvent), callbackFunction, cancellationToken);
 
-    public Task SubscribeRpcToTestSmtpEvent(Func<TestSmtpRpcEvent, CancellationToken, Task<RpcResponse>> callbackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeRpcToTestSmtpEvent(Func<TestSmtpRpcEvent, CancellationToken, Task<RpcResponse>> callbackFunction, CancellationToken cancellationToken)
         => SubscribeRpc(Events.GetOptions(Events.TestSmtpConnection), callbackFunction, cancellationToken);
 
-    public Task SubscribeToTestTeamsConnectionEvent(Func<TestTeamsConnectionEvent, CancellationToken, Task<TestTeamsConnectionRpcResponse>> callbackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeToTestTeamsConnectionEvent(Func<TestTeamsConnectionEvent, CancellationToken, Task<TestTeamsConnectionRpcResponse>> callbackFunction, CancellationToken cancellationToken)
         => SubscribeRpc(Events.GetOptions(Events.TestTeamsConnection), callbackFunction, cancellationToken);
 
-    public Task SubscribeToNewUserEvent(Func<CancellationToken, Task> callbackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeToNewUserEvent(Func<CancellationToken, Task> callbackFunction, CancellationToken cancellationToken)
         => Subscribe<EventBusInternalMessage>(Events.GetOptions(Events.NewUser), (_, token) => callbackFunction(token), cancellationToken);
 
-    public Task SubscribeToUpdatedUserEvent(Func<CancellationToken, Task> callbackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeToUpdatedUserEvent(Func<CancellationToken, Task> callbackFunction, CancellationToken cancellationToken)
         => Subscribe<EventBusInternalMessage>(Events.GetOptions(Events.UpdatedUser), (_, token) => callbackFunction(token), cancellationToken);
 
-    public Task SubscribeToResetPasswordEvent(Func<ResetPasswordEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeToResetPasswordEvent(Func<ResetPasswordEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken)
         => Subscribe(Events.GetOptions(Events.RequestResetPassword), callbackFunction, cancellationToken);
 
-    public Task SubscribeToResetPasswordCompletedEvent(Func<ResetPasswordCompletedEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeToResetPasswordCompletedEvent(Func<ResetPasswordCompletedEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken)
         => Subscribe(Events.GetOptions(Events.ResetPasswordCompleted), callbackFunction, cancellationToken);
 
-    public Task SubscribeToObjectPostProcessedEvent(Func<ObjectPostProcessedEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeToObjectPostProcessedEvent(Func<ObjectPostProcessedEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken)
         => Subscribe(Events.GetOptions(Events.ObjectPostProcessedEvent), callbackFunction, cancellationToken);
 
-    public Task SubscribeToFilePostProcessedEvent(Func<ObjectPostProcessedEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeToFilePostProcessedEvent(Func<ObjectPostProcessedEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken)
         => Subscribe(Events.GetOptions(Events.FilePostProcessedEvent), callbackFunction, cancellationToken);
 
-    public Task<StorageDbQueryRpcResponse> PublishStorageDbQueryRpc(StorageDbQueryMessage message, CancellationToken cancellationToken = default)
+    public Task<StorageDbQueryRpcResponse> PublishStorageDbQueryRpc(StorageDbQueryMessage message, CancellationToken cancellationToken)
         => Rpc<StorageDbQueryRpcResponse>(Events.GetOptions(Events.StorageDbQueryEvent), message, cancellationToken);
 
-    public Task PublishRequestCopyFilesRemediationEvent(RequestCopyFilesRemediationEvent message, ProtocolType protocolType, CancellationToken cancellationToken = default)
+    public Task PublishRequestCopyFilesRemediationEvent(RequestCopyFilesRemediationEvent message, ProtocolType protocolType, CancellationToken cancellationToken)
         => Publish(ForProtocol("request_copy_files_remediation", protocolType), message, cancellationToken);
 
-    public Task PublishRequestCopyFileRemediationEvent(RequestCopyFileRemediationEvent message, ProtocolType protocolType, CancellationToken cancellationToken = default)
+    public Task PublishRequestCopyFileRemediationEvent(RequestCopyFileRemediationEvent message, ProtocolType protocolType, CancellationToken cancellationToken)
         => Publish(ForProtocol("request_copy_file_remediation", protocolType), message, cancellationToken);
 
-    public Task PublishRequestDeleteFilesRemediationEvent(RequestDeleteFilesRemediationEvent message, ProtocolType protocolType, CancellationToken cancellationToken = default)
+    public Task PublishRequestDeleteFilesRemediationEvent(RequestDeleteFilesRemediationEvent message, ProtocolType protocolType, CancellationToken cancellationToken)
         => Publish(ForProtocol("request_delete_files_remediation", protocolType), message, cancellationToken);
 
-    public Task PublishRequestDeleteFileRemediationEvent(RequestDeleteFileRemediationEvent message, ProtocolType protocolType, CancellationToken cancellationToken = default)
+    public Task PublishRequestDeleteFileRemediationEvent(RequestDeleteFileRemediationEvent message, ProtocolType protocolType, CancellationToken cancellationToken)
         => Publish(ForProtocol("request_delete_file_remediation", protocolType), message, cancellationToken);
 
-    public Task PublishDeleteScannedFilesEvent(DeleteScannedFilesEvent message, CancellationToken cancellationToken = default)
+    public Task PublishDeleteScannedFilesEvent(DeleteScannedFilesEvent message, CancellationToken cancellationToken)
         => Publish(Events.GetOptions(DetailedScanEvents.DeleteScanArchiveEvent), message, cancellationToken);
 
-    public Task SubscribeToScanCompletedFanoutEvent(Func<ScanCompletedFanoutEvent, CancellationToken, Task<ScanCompletedFanoutResponse>> callbackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeToScanCompletedFanoutEvent(Func<ScanCompletedFanoutEvent, CancellationToken, Task<ScanCompletedFanoutResponse>> callbackFunction, CancellationToken cancellationToken)
         => SubscribeRpc(ScanCompletedFanout, callbackFunction, cancellationToken);
 
-    public Task PublishDataReEncryptionAcknowledgedEvent(DataReEncryptionAcknowledgedEvent message, CancellationToken cancellationToken = default)
+    public Task PublishDataReEncryptionAcknowledgedEvent(DataReEncryptionAcknowledgedEvent message, CancellationToken cancellationToken)
         => Publish(DataReEncryptionAcknowledged, message, cancellationToken);
 
-    public Task SubscribeToReEncryptSmtpEvent(Func<ReEncryptSmtpEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeToReEncryptSmtpEvent(Func<ReEncryptSmtpEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken)
         => Subscribe(Events.GetOptions(Events.ReEncryptSmtp), callbackFunction, cancellationToken);
 
-    public Task SubscribeToReEncryptSsoEvent(Func<ReEncryptSsoEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken = default)
+    public Task SubscribeToReEncryptSsoEvent(Func<ReEncryptSsoEvent, CancellationToken, Task> callbackFunction, CancellationToken cancellationToken)
         => Subscribe(Events.GetOptions(Events.ReEncryptSso), callbackFunction, cancellationToken);
 
-    public Task SubscribeToRemediationActionPreProcessRpcEvent(Func<RemediationActionPreProcessRpcEvent, CancellationToken, Task<RemediationActionPreProcessRpcResponse>> callbackFunction, ProtocolType protocolType, CancellationToken cancellationToken = default)
+    public Task SubscribeToRemediationActionPreProcessRpcEvent(Func<RemediationActionPreProcessRpcEvent, CancellationToken, Task<RemediationActionPreProcessRpcResponse>> callbackFunction, ProtocolType protocolType, CancellationToken cancellationToken)
         => SubscribeRpc(ForProtocol("remediation_action_pre_process", protocolType, "remediations_notification"), callbackFunction, cancellationToken);
 
-    public Task SubscribeToRemediationActionStartEvent(Func<RemediationActionStartEvent, CancellationToken, Task> callbackFunction, ProtocolType protocolType, CancellationToken cancellationToken = default)
+    public Task SubscribeToRemediationActionStartEvent(Func<RemediationActionStartEvent, CancellationToken, Task> callbackFunction, ProtocolType protocolType, CancellationToken cancellationToken)
         => Subscribe(ForProtocol("remediation_action_start", protocolType, "remediations_notification"), callbackFunction, cancellationToken);
 
-    public Task PublishRemediationActionCompletedEvent(RemediationActionCompletedEvent remediationActionCompletedEvent, CancellationToken cancellationToken = default)
+    public Task PublishRemediationActionCompletedEvent(RemediationActionCompletedEvent remediationActionCompletedEvent, CancellationToken cancellationToken)
         => Publish(RemediationActionCompleted, remediationActionCompletedEvent, cancellationToken);
 
-    public Task SubscribeToRemediationActionPostProcessRpcEvent(Func<RemediationActionPostProcessRpcEvent, CancellationToken, Task<RemediationActionPostProcessRpcResponse>> callbackFunction, ProtocolType protocolType, CancellationToken cancellationToken = default)
+    public Task SubscribeToRemediationActionPostProcessRpcEvent(Func<RemediationActionPostProcessRpcEvent, CancellationToken, Task<RemediationActionPostProcessRpcResponse>> callbackFunction, ProtocolType protocolType, CancellationToken cancellationToken)
         => SubscribeRpc(ForProtocol("remediation_action_post_process", protocolType, "remediations_notification"), callbackFunction, cancellationToken);
 
-    public Task PublishStartCrossDomainTransferEvent(StartCrossDomainTransferEvent message, CancellationToken cancellationToken = default)
+    public Task PublishStartCrossDomainTransferEvent(StartCrossDomainTransferEvent message, CancellationToken cancellationToken)
         => Publish(StartCrossDomainTransfer, message, cancellationToken);
 
     private async Task<IChannel> Declare(EventBusOptions options, CancellationToken cancellationToken)

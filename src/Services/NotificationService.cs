@@ -1,5 +1,8 @@
 using Jalridex.Mddso.Notifications.EventBus;
+using Jalridex.Mddso.Notifications.Handlers.Interfaces;
+using Jalridex.Mddso.Notifications.Models;
 using Jalridex.Mddso.Notifications.Services.Interfaces;
+using Mddso.Common.RpcResponses;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Jalridex.Mddso.Notifications.Services;
@@ -9,6 +12,12 @@ internal class NotificationService(IEventBusService eventBus, IServiceScopeFacto
     public void OnStarted(CancellationToken cancellationToken = default)
     {
         Task.WhenAll(
+            eventBus.SubscribeRpcToTestSmtpEvent(async (message, token) => new RpcResponse
+                { Success = await InScope<INotificationEventsHandler, bool>(handler => handler.TestSmtpConnection(message, token)) }, cancellationToken),
+            eventBus.SubscribeToResetPasswordEvent((message, token) => InScope<INotificationEventsHandler>(handler =>
+                handler.ProcessEvent(message, EmailNotificationType.ResetPassword, token)), cancellationToken),
+            eventBus.SubscribeToResetPasswordCompletedEvent((message, token) => InScope<INotificationEventsHandler>(handler =>
+                handler.ProcessEvent(message, EmailNotificationType.ResetPasswordCompleted, token)), cancellationToken)
         ).GetAwaiter().GetResult();
     }
 

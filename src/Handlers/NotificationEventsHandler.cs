@@ -1,0 +1,24 @@
+using Jalridex.Mddso.Notifications.Factories.Interfaces;
+using Jalridex.Mddso.Notifications.Handlers.Interfaces;
+using Jalridex.Mddso.Notifications.Helpers;
+using Jalridex.Mddso.Notifications.Models;
+using jalridex.mdss.eventbus.common;
+using Mddso.Common.Data.Context;
+using Mddso.Common.Events;
+using Mddso.Common.Events.Teams;
+using Microsoft.EntityFrameworkCore;
+
+namespace Jalridex.Mddso.Notifications.Handlers;
+
+internal class NotificationEventsHandler(MddsoDbContext context, IEventHandlerFactory eventHandlerFactory, ISmtpConfigTester smtpConfigTester) : INotificationEventsHandler
+{
+    public async Task ProcessEvent(EventBusInternalMessage eventBusInternalMessage, EmailNotificationType emailNotificationType, CancellationToken cancellationToken = default)
+        => await eventHandlerFactory.CreateEventHandlerService(emailNotificationType)
+            .ProcessEvent(eventBusInternalMessage, await context.Smtps.FirstAsync(cancellationToken), cancellationToken);
+
+    public Task<bool> TestSmtpConnection(TestSmtpRpcEvent testSmtpEvent, CancellationToken cancellationToken)
+        => smtpConfigTester.TestSmtpConfig(testSmtpEvent.SmtpConfig, testSmtpEvent.Recipient, cancellationToken);
+
+    public Task<bool> TestTeamsConnection(TestTeamsConnectionEvent testTeamsConnectionEvent, CancellationToken cancellationToken)
+        => throw new NotImplementedException();
+}

@@ -1,0 +1,76 @@
+using Jalridex.Mddso.Notifications.EventBus;
+using Jalridex.Mddso.Notifications.EventBus.Constants;
+using Jalridex.Mddso.Notifications.EventBus.Models;
+using Jalridex.Mddso.Notifications.Handlers.Interfaces;
+using Jalridex.Mddso.Notifications.Models;
+using jalridex.mdss.core.infrastructure;
+using Mddso.Common.Data.Composites.ScanCompositeBase;
+using Mddso.Common.Data.Projections;
+using Mddso.Common.Events;
+using Mddso.Common.Events.ResetPassword;
+using Mddso.Common.RpcResponses;
+using Microsoft.Extensions.DependencyInjection;
+using MimeKit;
+using Xunit;
+
+namespace Tests;
+
+public class TestSmtpConnection : TestSmtpRpcEvent;
+
+[Collection(nameof(ServiceFixture))]
+public class EmailTests(ServiceFixture fixture)
+{
+    public static string NewRecipient() => $"{Guid.NewGuid():N}@example.test";
+
+    [Fact]
+    public async Task SmtpTestRpcSendsTheTestMailAndAnswersFailedForAClosedPort()
+    {
+        var recipient = NewRecipient();
+        var working = fixture.EventBus.PublishRpc<TestSmtpConnection, RpcResponse>(new() { SmtpConfig = ServiceFixture.Smtp(2525), Recipient = recipient });
+        var closed = fixture.EventBus.PublishRpc<TestSmtpConnection, RpcResponse>(new() { SmtpConfig = ServiceFixture.Smtp(1), Recipient = recipient });
+
+        Assert.True((await working).Success);
+        Assert.False((await closed).Success);
+        Assert.Equal("SMTP settings test", (await ServiceFixture.Mail(recipient)).Subject);
+    }
+
+    [Fact]
+    public async Task ResetPasswordEventsSendTheirMailsWithTheMergeFieldsFilled()
+    {
+        string reset = NewRecipient(), completed = NewRecipient();
+        await fixture.Publish(Events.GetOptions(Events.RequestResetPassword), new ResetPasswordEvent
+            { MimeHeaders = { [MimeHeaders.To] = reset, ["UserName"] = "Ada", ["ResetPasswordLink"] = "http://localhost/reset/42" } });
+        await fixture.Publish(Events.GetOptions(Events.ResetPasswordCompleted), new ResetPasswordCompletedEvent
+            { MimeHeaders = { [MimeHeaders.To] = completed, ["UserName"] = "Grace" } });
+
+        var resetMail = await ServiceFixture.Mail(reset);
+        Assert.Equal("Reset your password", resetMail.Subject);
+        Assert.Contains("Hello Ada,", resetMail.HtmlBody);
+        Assert.Contains("href=\"http://localhost/reset/42\"", resetMail.HtmlBody);
+        Assert.Contains("Hello Grace,", (await ServiceFixture.Mail(completed)).HtmlBody);
+    }
+
+    [Fact]
+    public async Task ReportEmailCarriesTheScanReport()
+    {
+        var recipient = NewRecipient();
+        var reportPath = Path.GetTempFileName();
+        await File.WriteAllTextAsync(reportPath, "report body");
+        var scan = await fixture.Seed(new ScanComposite { Id = Guid.NewGuid().ToString(), ReportPath = reportPath, AdditionalProperties = new AdditionalProperties { ScanName = "Weekly" } });
+
+        using (var scope = fixture.Host.Services.CreateScope())
+            await scope.ServiceProvider.GetRequiredService<INotificationEventsHandler>().ProcessEvent(new ReportGeneratedEvent
+            {
+                ScanId = scan.Id,
+                MimeHeaders = { [MimeHeaders.To] = recipient, [MimeHeaders.VendorType] = nameof(StorageVendorType.AzureBlob), [MimeHeaders.ScanName] = "Weekly", [MimeHeaders.StorageName] = "archive" }
+            }, EmailNotificationType.ReportGenerated);
+
+        var mail = await ServiceFixture.Mail(recipient);
+        Assert.Equal("Scan report: Weekly", mail.Subject);
+        Assert.Contains("scan Weekly on archive (AzureBlob)", mail.HtmlBody);
+        var attachment = Assert.IsType<MimePart>(Assert.Single(mail.Attachments));
+        Assert.Equal(Path.GetFileName(reportPath), attachment.FileName);
+        using var content = new StreamReader(attachment.Content.Open());
+        Assert.Equal("report body", content.ReadToEnd());
+    }
+}
