@@ -40,6 +40,10 @@ internal static class Program
         services.AddScoped<IMailDeliveryFactory, MailDeliveryFactory>();
         services.AddScoped<ISmtpTestFactory, SmtpTestFactory>();
         services.AddScoped<ISmtpConfigTester, SmtpConfigTester>();
+        services.AddScoped<ITeamsEventHandler, TeamsEventHandler>();
+        services.AddScoped<ITeamsCardFactory, TeamsCardFactory>();
+        services.AddScoped<ITeamsAttachmentFactory, TeamsAttachmentFactory>();
+        services.AddScoped<IStatisticsSummaryFactory, StatisticsSummaryFactory>();
 
         var host = builder.Build();
         using (var scope = host.Services.CreateScope())

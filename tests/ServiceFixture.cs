@@ -17,6 +17,7 @@ namespace Tests;
 /// </summary>
 public class ServiceFixture : IAsyncLifetime
 {
+    public const string StandInUrl = "http://127.0.0.1:8085";
     public const string MailDirectory = "/tmp/notifications-mail/new";
     public IHost Host { get; } = Program.CreateHost([$"--ConnectionStrings:Database=Data Source={Path.GetTempFileName()}"]);
     public IEventBusService EventBus => Host.Services.GetRequiredService<IEventBusService>();
@@ -29,7 +30,11 @@ public class ServiceFixture : IAsyncLifetime
         await Host.StartAsync();
     }
 
-    public Task DisposeAsync() => Host.StopAsync();
+    public async Task DisposeAsync()
+    {
+        await Host.StopAsync();
+        Host.Dispose();
+    }
 
     public async Task<T> Seed<T>(T entity) where T : class
     {
@@ -68,6 +73,15 @@ public class ServiceFixture : IAsyncLifetime
     public static Task<MimeMessage> Mail(string recipient) => WaitFor(() => Task.FromResult(Directory.Exists(MailDirectory)
         ? Directory.GetFiles(MailDirectory).Select(file => MimeMessage.Load(file)).FirstOrDefault(mail => mail.To.ToString() == recipient)
         : null));
+
+    /// <summary>
+    /// What the Teams and Jira stand-in answers for the path.
+    /// </summary>
+    public static async Task<JsonElement> StandIn(string path)
+    {
+        using var client = new HttpClient();
+        return JsonDocument.Parse(await client.GetStringAsync(StandInUrl + path)).RootElement;
+    }
 
     public static async Task<T> WaitFor<T>(Func<Task<T>> probe) where T : class
     {

@@ -1,3 +1,4 @@
+using Jalridex.Mddso.Notifications.Factories;
 using Jalridex.Mddso.Notifications.Factories.Interfaces;
 using Jalridex.Mddso.Notifications.Handlers.Interfaces;
 using Jalridex.Mddso.Notifications.Helpers;
@@ -10,7 +11,8 @@ using Microsoft.EntityFrameworkCore;
 
 namespace Jalridex.Mddso.Notifications.Handlers;
 
-internal class NotificationEventsHandler(MddsoDbContext context, IEventHandlerFactory eventHandlerFactory, ISmtpConfigTester smtpConfigTester) : INotificationEventsHandler
+internal class NotificationEventsHandler(MddsoDbContext context, IEventHandlerFactory eventHandlerFactory, ISmtpConfigTester smtpConfigTester,
+    ITeamsEventHandler teamsEventHandler, ITeamsCardFactory teamsCardFactory) : INotificationEventsHandler
 {
     public async Task ProcessEvent(EventBusInternalMessage eventBusInternalMessage, EmailNotificationType emailNotificationType, CancellationToken cancellationToken = default)
         => await eventHandlerFactory.CreateEventHandlerService(emailNotificationType)
@@ -19,6 +21,18 @@ internal class NotificationEventsHandler(MddsoDbContext context, IEventHandlerFa
     public Task<bool> TestSmtpConnection(TestSmtpRpcEvent testSmtpEvent, CancellationToken cancellationToken)
         => smtpConfigTester.TestSmtpConfig(testSmtpEvent.SmtpConfig, testSmtpEvent.Recipient, cancellationToken);
 
-    public Task<bool> TestTeamsConnection(TestTeamsConnectionEvent testTeamsConnectionEvent, CancellationToken cancellationToken)
-        => throw new NotImplementedException();
+    public async Task<bool> TestTeamsConnection(TestTeamsConnectionEvent testTeamsConnectionEvent, CancellationToken cancellationToken)
+    {
+        var teams = testTeamsConnectionEvent.TeamsConnection;
+        try
+        {
+            await teamsEventHandler.SendTeamsCard(teams, teamsCardFactory.CreateTeamsCardForTestConnection(teams, testTeamsConnectionEvent.TestType, testTeamsConnectionEvent),
+                cancellationToken);
+            return true;
+        }
+        catch (HttpRequestException)
+        {
+            return false;
+        }
+    }
 }

@@ -17,7 +17,9 @@ internal class NotificationService(IEventBusService eventBus, IServiceScopeFacto
             eventBus.SubscribeToResetPasswordEvent((message, token) => InScope<INotificationEventsHandler>(handler =>
                 handler.ProcessEvent(message, EmailNotificationType.ResetPassword, token)), cancellationToken),
             eventBus.SubscribeToResetPasswordCompletedEvent((message, token) => InScope<INotificationEventsHandler>(handler =>
-                handler.ProcessEvent(message, EmailNotificationType.ResetPasswordCompleted, token)), cancellationToken)
+                handler.ProcessEvent(message, EmailNotificationType.ResetPasswordCompleted, token)), cancellationToken),
+            eventBus.SubscribeToTestTeamsConnectionEvent(async (message, token) => new TestTeamsConnectionRpcResponse
+                { Success = await InScope<INotificationEventsHandler, bool>(handler => handler.TestTeamsConnection(message, token)) }, cancellationToken)
         ).GetAwaiter().GetResult();
     }
 
