@@ -41,6 +41,7 @@ internal static class Program
         services.AddScoped<ISmtpTestFactory, SmtpTestFactory>();
         services.AddScoped<ISmtpConfigTester, SmtpConfigTester>();
         services.AddScoped<ITeamsEventHandler, TeamsEventHandler>();
+        services.AddScoped<IJiraEventHandler, JiraEventHandler>();
         services.AddScoped<ITeamsCardFactory, TeamsCardFactory>();
         services.AddScoped<ITeamsAttachmentFactory, TeamsAttachmentFactory>();
         services.AddScoped<IStatisticsSummaryFactory, StatisticsSummaryFactory>();

@@ -74,13 +74,10 @@ public class ServiceFixture : IAsyncLifetime
         ? Directory.GetFiles(MailDirectory).Select(file => MimeMessage.Load(file)).FirstOrDefault(mail => mail.To.ToString() == recipient)
         : null));
 
-    /// <summary>
-    /// What the Teams and Jira stand-in answers for the path.
-    /// </summary>
-    public static async Task<JsonElement> StandIn(string path)
+    public static async Task<JsonElement> Get(string url)
     {
         using var client = new HttpClient();
-        return JsonDocument.Parse(await client.GetStringAsync(StandInUrl + path)).RootElement;
+        return JsonDocument.Parse(await client.GetStringAsync(url)).RootElement;
     }
 
     public static async Task<T> WaitFor<T>(Func<Task<T>> probe) where T : class

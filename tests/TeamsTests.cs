@@ -16,7 +16,7 @@ public class TeamsTests(ServiceFixture fixture)
     public static string NewWebhook() => $"{ServiceFixture.StandInUrl}/webhook/{Guid.NewGuid():N}";
 
     public static async Task<string> TeamsPost(string webhook) => (await ServiceFixture.WaitFor(async () =>
-        (await ServiceFixture.StandIn("/teams")).EnumerateArray().Select(post => (JsonElement?)post)
+        (await ServiceFixture.Get(ServiceFixture.StandInUrl + "/teams")).EnumerateArray().Select(post => (JsonElement?)post)
             .FirstOrDefault(post => webhook.EndsWith(post.Value.GetProperty("path").GetString())) is { } found ? found.ToString() : null));
 
     [Fact]
