@@ -42,6 +42,11 @@ internal static class Program
         services.AddScoped<ISmtpConfigTester, SmtpConfigTester>();
         services.AddScoped<ITeamsEventHandler, TeamsEventHandler>();
         services.AddScoped<IJiraEventHandler, JiraEventHandler>();
+        services.AddScoped<IScanProcessingHandler, ScanProcessingHandler>();
+        services.AddScoped<INotificationOperator, NotificationOperator>();
+        services.AddScoped<IPackagesHandler, PackagesHandler>();
+        services.AddScoped<ICrossDomainRemediationHandler, CrossDomainRemediationHandler>();
+        services.AddScoped<IGenerateStatisticsHandler, GenerateStatisticsHandler>();
         services.AddScoped<ITeamsCardFactory, TeamsCardFactory>();
         services.AddScoped<ITeamsAttachmentFactory, TeamsAttachmentFactory>();
         services.AddScoped<IStatisticsSummaryFactory, StatisticsSummaryFactory>();

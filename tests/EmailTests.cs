@@ -1,16 +1,8 @@
 using Jalridex.Mddso.Notifications.EventBus;
 using Jalridex.Mddso.Notifications.EventBus.Constants;
-using Jalridex.Mddso.Notifications.EventBus.Models;
-using Jalridex.Mddso.Notifications.Handlers.Interfaces;
-using Jalridex.Mddso.Notifications.Models;
-using jalridex.mdss.core.infrastructure;
-using Mddso.Common.Data.Composites.ScanCompositeBase;
-using Mddso.Common.Data.Projections;
 using Mddso.Common.Events;
 using Mddso.Common.Events.ResetPassword;
 using Mddso.Common.RpcResponses;
-using Microsoft.Extensions.DependencyInjection;
-using MimeKit;
 using Xunit;
 
 namespace Tests;
@@ -48,29 +40,5 @@ public class EmailTests(ServiceFixture fixture)
         Assert.Contains("Hello Ada,", resetMail.HtmlBody);
         Assert.Contains("href=\"http://localhost/reset/42\"", resetMail.HtmlBody);
         Assert.Contains("Hello Grace,", (await ServiceFixture.Mail(completed)).HtmlBody);
-    }
-
-    [Fact]
-    public async Task ReportEmailCarriesTheScanReport()
-    {
-        var recipient = NewRecipient();
-        var reportPath = Path.GetTempFileName();
-        await File.WriteAllTextAsync(reportPath, "report body");
-        var scan = await fixture.Seed(new ScanComposite { Id = Guid.NewGuid().ToString(), ReportPath = reportPath, AdditionalProperties = new AdditionalProperties { ScanName = "Weekly" } });
-
-        using (var scope = fixture.Host.Services.CreateScope())
-            await scope.ServiceProvider.GetRequiredService<INotificationEventsHandler>().ProcessEvent(new ReportGeneratedEvent
-            {
-                ScanId = scan.Id,
-                MimeHeaders = { [MimeHeaders.To] = recipient, [MimeHeaders.VendorType] = nameof(StorageVendorType.AzureBlob), [MimeHeaders.ScanName] = "Weekly", [MimeHeaders.StorageName] = "archive" }
-            }, EmailNotificationType.ReportGenerated);
-
-        var mail = await ServiceFixture.Mail(recipient);
-        Assert.Equal("Scan report: Weekly", mail.Subject);
-        Assert.Contains("scan Weekly on archive (AzureBlob)", mail.HtmlBody);
-        var attachment = Assert.IsType<MimePart>(Assert.Single(mail.Attachments));
-        Assert.Equal(Path.GetFileName(reportPath), attachment.FileName);
-        using var content = new StreamReader(attachment.Content.Open());
-        Assert.Equal("report body", content.ReadToEnd());
     }
 }

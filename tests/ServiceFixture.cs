@@ -1,3 +1,4 @@
+using System.Text;
 using System.Text.Json;
 using Jalridex.Mddso.Notifications;
 using Jalridex.Mddso.Notifications.EventBus;
@@ -51,23 +52,29 @@ public class ServiceFixture : IAsyncLifetime
         return await query(scope.ServiceProvider.GetRequiredService<MddsoDbContext>());
     }
 
-    public async Task Publish(EventBusOptions options, EventBusInternalMessage message)
+    /// <summary>
+    /// Publishes the message; with a reply queue asked for, waits for the reply and returns it.
+    /// </summary>
+    public async Task<string> Publish(EventBusOptions options, EventBusInternalMessage message, bool awaitReply = false)
     {
         await using var channel = await Host.Services.GetRequiredService<IConnection>().CreateChannelAsync();
-        await channel.BasicPublishAsync(options.Exchange, options.RoutingKey, JsonSerializer.SerializeToUtf8Bytes(message, message.GetType()));
+        var replyTo = awaitReply ? (await channel.QueueDeclareAsync()).QueueName : null;
+        await channel.BasicPublishAsync(options.Exchange, options.RoutingKey, false, new BasicProperties { ReplyTo = replyTo },
+            JsonSerializer.SerializeToUtf8Bytes(message, message.GetType()));
+        return awaitReply ? Encoding.UTF8.GetString((await WaitFor(() => channel.BasicGetAsync(replyTo, true))).Body.Span) : null;
     }
 
     /// <summary>
-    /// The next message on the queue, which is declared and bound first so that nothing published after this call is lost.
+    /// The first message on the queue that matches; those before it are taken off.
     /// </summary>
-    public async Task<T> FromQueue<T>(EventBusOptions options)
+    public async Task<T> FromQueue<T>(EventBusOptions options, Func<T, bool> match) where T : class
     {
         await using var channel = await Host.Services.GetRequiredService<IConnection>().CreateChannelAsync();
         await channel.ExchangeDeclareAsync(options.Exchange, options.ExchangeType, true);
         await channel.QueueDeclareAsync(options.QueueName, true, false, false);
         await channel.QueueBindAsync(options.QueueName, options.Exchange, options.RoutingKey);
-        var delivery = await WaitFor(() => channel.BasicGetAsync(options.QueueName, true));
-        return JsonSerializer.Deserialize<T>(delivery.Body.Span);
+        return await WaitFor(async () => await channel.BasicGetAsync(options.QueueName, true) is { } delivery
+            && JsonSerializer.Deserialize<T>(delivery.Body.Span) is var message && match(message) ? message : null);
     }
 
     public static Task<MimeMessage> Mail(string recipient) => WaitFor(() => Task.FromResult(Directory.Exists(MailDirectory)

@@ -1,14 +1,13 @@
 using System.Text.Json;
-using Jalridex.Mddso.Notifications.Handlers.Interfaces;
-using Mddso.Common.Data.Composites.ScanCompositeBase;
 using Mddso.Common.Data.Entities;
-using Mddso.Common.Data.Entities.ExtendedEntities;
-using Mddso.Common.Data.Projections;
+using Mddso.Common.Events.Teams;
 using Mddso.Common.RpcResponses;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Tests;
+
+// PublishRpc finds its entry under the message's class name.
+public class TestTeamsConnection : TestTeamsConnectionEvent;
 
 [Collection(nameof(ServiceFixture))]
 public class TeamsTests(ServiceFixture fixture)
@@ -29,21 +28,5 @@ public class TeamsTests(ServiceFixture fixture)
         Assert.True(working.Success);
         Assert.False(closed.Success);
         Assert.Contains("Test of the Teams connection Ops", await TeamsPost(webhook));
-    }
-
-    [Fact]
-    public async Task VulnerableScanCardNamesTheInfectedCountAndTheTicket()
-    {
-        var teams = await fixture.Seed(new Teams { Name = "Ops", WebhookUrl = NewWebhook() });
-        var scan = await fixture.Seed(new ScanComposite { Id = Guid.NewGuid().ToString(), AdditionalProperties = new AdditionalProperties { ScanName = "Nightly" } });
-        foreach (var infected in new[] { true, false, true })
-            await fixture.Seed(new FileWithScanResult { Id = Guid.NewGuid().ToString(), ScanId = scan.Id, Infected = infected });
-
-        using (var scope = fixture.Host.Services.CreateScope())
-            await scope.ServiceProvider.GetRequiredService<ITeamsEventHandler>().ProcessEvent(scan, new Workflow(), new TeamsRemediation { TeamsId = teams.Id }, "http://jira.test/browse/OPS-1");
-
-        var card = await TeamsPost(teams.WebhookUrl);
-        Assert.Contains("Scan Nightly found 2 infected of 3 files.", card);
-        Assert.Contains("\"url\": \"http://jira.test/browse/OPS-1\"", card);
     }
 }

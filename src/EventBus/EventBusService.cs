@@ -22,10 +22,6 @@ public class EventBusService(IConnection connection, ILogger<EventBusService> lo
     public static readonly EventBusOptions RemediationActionCompleted = Events.GetDirectEventBusOptions("remediation_action_completed_queue", "notification_remediations", "remediation_action_completed");
     public static readonly EventBusOptions StartCrossDomainTransfer = Events.GetDirectEventBusOptions("start_cross_domain_transfer_queue", "notification_remediations", "start_cross_domain_transfer");
 
-    /// <summary>
-    /// The per-protocol remediation traffic: requests go out on "notification_remediations", the remediation
-    /// actions come in on "remediations_notification".
-    /// </summary>
     public static EventBusOptions ForProtocol(string name, ProtocolType protocolType, string exchange = "notification_remediations")
     {
         var routingKey = $"{name}_{protocolType.ToString().ToLowerInvariant()}";
@@ -150,9 +146,6 @@ public class EventBusService(IConnection connection, ILogger<EventBusService> lo
     private Task Subscribe<TMessage>(EventBusOptions options, Func<TMessage, CancellationToken, Task> callback, CancellationToken cancellationToken)
         => SubscribeRpc<TMessage, object>(options, async (message, token) => { await callback(message, token); return null; }, cancellationToken);
 
-    /// <summary>
-    /// A message that names a reply queue gets the callback's response there, under its correlation id.
-    /// </summary>
     private async Task SubscribeRpc<TMessage, TResponse>(EventBusOptions options, Func<TMessage, CancellationToken, Task<TResponse>> callback, CancellationToken cancellationToken)
     {
         var channel = await Declare(options, cancellationToken);

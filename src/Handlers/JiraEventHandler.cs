@@ -28,9 +28,6 @@ internal class JiraEventHandler(MddsoDbContext context, HttpClient httpClient) :
         await context.SaveChangesAsync(cancellationToken);
     }
 
-    /// <summary>
-    /// Creates the issue, its description a document of a heading, a paragraph and a table of the files; returns its address.
-    /// </summary>
     private async Task<string> CreateIssue(JiraRemediation jira, string summary, List<FileWithScanResult> files, CancellationToken cancellationToken)
     {
         static object Text(string value) => Uri.IsWellFormedUriString(value, UriKind.Absolute)
