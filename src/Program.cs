@@ -47,6 +47,7 @@ internal static class Program
         services.AddScoped<IPackagesHandler, PackagesHandler>();
         services.AddScoped<ICrossDomainRemediationHandler, CrossDomainRemediationHandler>();
         services.AddScoped<IGenerateStatisticsHandler, GenerateStatisticsHandler>();
+        services.AddScoped<IMdssRemediationEventsHandler, MdssRemediationEventsHandler>();
         services.AddScoped<ITeamsCardFactory, TeamsCardFactory>();
         services.AddScoped<ITeamsAttachmentFactory, TeamsAttachmentFactory>();
         services.AddScoped<IStatisticsSummaryFactory, StatisticsSummaryFactory>();

@@ -1,6 +1,5 @@
-// Stand-in for the system's shared data library (Mddso.Common.Data.*, Mddso.Common.Models,
-// jalridex.mdss.core.infrastructure): the entities and the EF Core context that this service reads and writes,
-// with only the members that it calls. The schema is created from this model.
+// Stand-in for the system's shared data library: the entities and the EF Core context that this service reads and
+// writes, with only the members that it calls. The schema is created from this model.
 using Mddso.Common.Data.Composites.ScanCompositeBase;
 using Mddso.Common.Data.Entities;
 using Mddso.Common.Data.Entities.ExtendedEntities;

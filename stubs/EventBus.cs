@@ -1,6 +1,5 @@
-// Stand-in for the system's shared event-bus libraries (jalridex.mdss.eventbus.common, Mddso.Common.Events.*,
-// Mddso.Common.RpcResponses): the messages and responses that this service sends and receives, with only the
-// members that it calls.
+// Stand-in for the system's shared event-bus libraries: the messages and responses that this service sends and
+// receives, with only the members that it calls.
 using jalridex.mdss.eventbus.common;
 using Mddso.Common.Data.Entities;
 using Jalridex.Mddso.MdcsCommon.RemediationUtils;

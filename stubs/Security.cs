@@ -1,6 +1,5 @@
-// Stand-in for the system's shared security and SMTP libraries (jalridex.mdss.database.common,
-// Jalridex.Mddso.MdcsCommon.*, Jalridex.Mddso.Security.Encryption, Jalridex.Mddso.Common.Jira): AES-256 encryption of
-// stored secrets, the SMTP connection error and the Jira REST answer, with only the members that this service calls.
+// Stand-in for the system's shared security, SMTP and Jira libraries: AES-256 encryption of stored secrets, the SMTP
+// connection error and the Jira REST answer, with only the members that this service calls.
 using System.Security.Cryptography;
 using System.Text;
 using Jalridex.Mddso.MdcsCommon.Encryption.Abstractions;
