@@ -27,7 +27,7 @@ public interface ITeamsCardFactory
     /// <param name="teamsConnection">Connection object of type <see cref="Teams"/></param>
     /// <param name="scanStatistics">Scan statistics <see cref="StatisticsSummary"/></param>
     /// <param name="scan">Scan details of type <see cref="ScanComposite"/></param>
-    /// <returns>Teams card with details to be isnerted into Teams card of type <see cref="TeamsCard"/></returns>
+    /// <returns>Teams card with details to be inserted into Teams card of type <see cref="TeamsCard"/></returns>
     TeamsCard CreateTeamsCardForScanReport(Teams teamsConnection, StatisticsSummary scanStatistics, ScanComposite scan, string jiraTicketUrl = null);
     /// <summary>
     /// Single-file counterpart of the scan report card. The statistics come before the ticket URL

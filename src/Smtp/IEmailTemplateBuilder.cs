@@ -17,7 +17,7 @@ public interface IEmailTemplateBuilder
     MimeEntity CreateEmailTemplate(string emailTemplate, IEnumerable<MergeField> imageMergeFields);
 
     /// <summary>
-    /// Creates an email given merge fields, the template is determined base dur the vendor type
+    /// Creates an email given merge fields, the template is determined based on the vendor type
     /// </summary>
     /// <param name="imageMergeFields">Link embedded images</param>
     MimeEntity CreateEmailTemplate(StorageVendorType vendorType, IEnumerable<MergeField> mergeFields, IEnumerable<MergeField> imageMergeFields,
