@@ -11,9 +11,9 @@ internal class StatisticsSummaryFactory(MddsoDbContext context) : IStatisticsSum
     public Task<StatisticsSummary> BuildSingleFileStatistics(FileWithScanResult file, ScanComposite scanComposite, CancellationToken cancellationToken)
         => Task.FromResult(new StatisticsSummary(1, file.Infected ? 1 : 0));
 
-    public async Task<StatisticsSummary> BuildMultipleFilesStatistics(ScanComposite scanComposite, CancellationToken cancellationToken)
-    {
-        var files = context.Files.Where(file => file.ScanId == scanComposite.Id);
-        return new StatisticsSummary(await files.CountAsync(cancellationToken), await files.CountAsync(file => file.Infected, cancellationToken));
-    }
+    public Task<StatisticsSummary> BuildMultipleFilesStatistics(ScanComposite scanComposite, CancellationToken cancellationToken)
+        => Count(context.Files.Where(file => file.ScanId == scanComposite.Id), cancellationToken);
+
+    internal static async Task<StatisticsSummary> Count(IQueryable<FileWithScanResult> files, CancellationToken cancellationToken)
+        => new(await files.CountAsync(cancellationToken), await files.CountAsync(file => file.Infected, cancellationToken));
 }

@@ -5,7 +5,6 @@ using Mddso.Common.Data.Context;
 using Mddso.Common.Data.Entities;
 using Mddso.Common.Data.Entities.ExtendedEntities;
 using Mddso.Common.Data.Projections;
-using Microsoft.EntityFrameworkCore;
 
 namespace Jalridex.Mddso.Notifications.Handlers;
 
@@ -20,8 +19,7 @@ internal class GenerateStatisticsHandler(MddsoDbContext context, IStatisticsSumm
 
     public async Task CalculateStatistics(ArchiveFileWithScanResult file, ScanComposite scan, Workflow workflow, CancellationToken cancellationToken)
     {
-        var files = context.Files.Where(inner => inner.ParentId == file.Id);
-        file.Statistics = JsonSerializer.Serialize(new StatisticsSummary(await files.CountAsync(cancellationToken), await files.CountAsync(inner => inner.Infected, cancellationToken)));
+        file.Statistics = JsonSerializer.Serialize(await StatisticsSummaryFactory.Count(context.Files.Where(inner => inner.ParentId == file.Id), cancellationToken));
         await context.SaveChangesAsync(cancellationToken);
     }
 }

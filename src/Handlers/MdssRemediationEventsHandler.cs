@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using Jalridex.Mddso.MdcsCommon.RemediationUtils;
 using Jalridex.Mddso.Notifications.EventBus;
 using Jalridex.Mddso.Notifications.EventBus.Models;
-using Jalridex.Mddso.Notifications.Factories.Interfaces;
 using Jalridex.Mddso.Notifications.Handlers.Interfaces;
 using Jalridex.Mddso.Notifications.Models;
 using Jalridex.Mddso.Notifications.Services;
@@ -17,7 +16,7 @@ using Microsoft.Extensions.DependencyInjection;
 namespace Jalridex.Mddso.Notifications.Handlers;
 
 internal class MdssRemediationEventsHandler(MddsoDbContext context, IEventBusService eventBus, IManagedAesFactory managedAesFactory,
-    IEventHandlerFactory eventHandlerFactory, IServiceScopeFactory scopeFactory) : IMdssRemediationEventsHandler
+    INotificationEventsHandler notificationEventsHandler, IServiceScopeFactory scopeFactory) : IMdssRemediationEventsHandler
 {
     /// <summary>
     /// Whether each started action, by object and action, went through.
@@ -72,9 +71,10 @@ internal class MdssRemediationEventsHandler(MddsoDbContext context, IEventBusSer
     {
         var action = remediationActionStartEvent.Action;
         var objectId = remediationActionStartEvent.ObjectId;
-        var sent = action == RemediationActionType.Email && (await eventHandlerFactory.CreateEventHandlerService(EmailNotificationType.ObjectPostProcessedEvent).ProcessEvent(
-            new ObjectPostProcessedEvent { ObjectId = objectId, MimeHeaders = remediationActionStartEvent.MimeHeaders }, await context.Smtps.FirstAsync(cancellationToken),
-            cancellationToken)).Sent;
+        var sent = action == RemediationActionType.Email;
+        if (sent)
+            await notificationEventsHandler.ProcessEvent(new ObjectPostProcessedEvent { ObjectId = objectId, MimeHeaders = remediationActionStartEvent.MimeHeaders },
+                EmailNotificationType.ObjectPostProcessedEvent, cancellationToken);
         Outcomes[(objectId, action)] = sent;
         await eventBus.PublishRemediationActionCompletedEvent(new() { Action = action, ObjectId = objectId, Success = sent }, cancellationToken);
     }
